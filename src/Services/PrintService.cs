@@ -31,7 +31,7 @@ public class PrintService
         float dpiScale = printerDpi / 96f;
 
         using var bmp = _renderer.CreateBitmap(label, printW, printH,
-            printerFriendly: true, dpiScale: dpiScale, logoDpi: printerDpi);
+            applyRotation: true, fontScale: dpiScale, dpi: printerDpi);
 
         var doc = new PrintDocument
         {

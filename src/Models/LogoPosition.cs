@@ -1,0 +1,5 @@
+namespace CintaStudio.Models
+{
+    /// <summary>Where RenderService draws the logo beside the text.</summary>
+    public enum LogoPosition { Left, Right, Both }
+}
