@@ -49,7 +49,13 @@ public class MainViewModel : System.ComponentModel.INotifyPropertyChanged
     public LabelModel Label
     {
         get => _label;
-        private set { _label = value; OnPropertyChanged(); }
+        private set
+        {
+            _label = value; OnPropertyChanged();
+            // A new label may hold another number of lines, so the line commands look again.
+            ((RelayCommand)AddLineCommand).RaiseCanExecuteChanged();
+            ((RelayCommand)RemoveLineCommand).RaiseCanExecuteChanged();
+        }
     }
 
     public PrinterSettingsModel Printer
@@ -152,10 +158,10 @@ public class MainViewModel : System.ComponentModel.INotifyPropertyChanged
 
     private void NewLabel()
     {
-        // Replacing Label raises only its own change, so SelectedLine is raised by hand to point
-        // the editor at the new label's lines.
+        // Replacing Label raises only its own change, so the index is reset to point the editor at
+        // the new label's first line; the old index may lie past its one line.
         Label = new LabelModel();
-        OnPropertyChanged(nameof(SelectedLine));
+        SelectedLineIndex = 0;
     }
 
     private async Task SavePresetAsync()

@@ -59,10 +59,15 @@ public class LabelJobTests : AppTest
         vm.SaveCommand.Execute(null);
         Assert.True(File.Exists(Dialogs.NextPath));
 
+        // New drops to one line: the editor follows it, and Add line can run again.
+        int raised = 0;
+        vm.AddLineCommand.CanExecuteChanged += (_, _) => raised++;
         vm.SelectedLineIndex = 1;
         vm.NewCommand.Execute(null);
         Assert.Equal("Line 1", Assert.Single(vm.Label.Lines).Text);
         Assert.Null(vm.Label.LogoPath);
+        Assert.Same(vm.Label.Lines[0], vm.SelectedLine);
+        Assert.Equal(1, raised);
 
         vm.OpenCommand.Execute(null);
         Assert.Empty(Dialogs.Errors);
