@@ -1,0 +1,16 @@
+using Microsoft.UI.Xaml;
+
+namespace CintaStudio;
+
+public partial class App : Application
+{
+    private Window? _window;
+
+    public App() => InitializeComponent();
+
+    protected override void OnLaunched(LaunchActivatedEventArgs args)
+    {
+        _window = new MainWindow();
+        _window.Activate();
+    }
+}
