@@ -14,8 +14,9 @@ if [ ${#missing[@]} -gt 0 ]; then
     DEBIAN_FRONTEND=noninteractive apt-get install -y "${missing[@]}"
 fi
 
-pgrep -x cupsd >/dev/null || cupsd
-for _ in $(seq 30); do lpstat -r >/dev/null 2>&1 && break; sleep 1; done
+running() { lpstat -r 2>/dev/null | grep -qx "scheduler is running"; }
+running || cupsd
+for _ in $(seq 30); do running && break; sleep 1; done
 lpstat -p CintaPDF >/dev/null 2>&1 ||
     lpadmin -p CintaPDF -E -v cups-pdf:/ -P /usr/share/ppd/cups-pdf/CUPS-PDF_opt.ppd
 
