@@ -41,9 +41,10 @@ public class RenderTests : AppTest
         var preview = DarkBounds(768, 96);
         Assert.False(preview.IsEmpty);
 
-        // The print surface is the label upright; turned, the text runs along its length.
+        // The print surface is the label upright; the preview turned onto it runs along its length.
         var print = DarkBounds(96, 768, applyRotation: true);
-        Assert.True(print.Height > 2 * print.Width, $"{print}");
+        Assert.InRange(print.Height, preview.Width - 2, preview.Width + 2);
+        Assert.InRange(print.Width, preview.Height - 2, preview.Height + 2);
 
         _label.LogoPath = LightLogo();
         _label.LogoPosition = LogoPosition.Left;
