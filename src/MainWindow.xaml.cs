@@ -46,12 +46,6 @@ public sealed partial class MainWindow : Window
         {
             if (args.PropertyName == nameof(MainViewModel.Label)) Watch(ViewModel.Label);
         };
-        // RelayCommand leaves CanExecuteChanged to its callers, and the preferences need a printer.
-        ViewModel.Printer.PropertyChanged += (_, args) =>
-        {
-            if (args.PropertyName == nameof(PrinterSettingsModel.PrinterName))
-                ((RelayCommand)ViewModel.OpenPrinterPreferencesCommand).RaiseCanExecuteChanged();
-        };
         Watch(ViewModel.Label);
         ReadPrinters();
         Bindings.Update();

@@ -41,6 +41,7 @@ public class MainViewModel : System.ComponentModel.INotifyPropertyChanged
         PrintCommand       = new RelayCommand(async _ => await PrintAsync());
         // Enabled only while a printer name is set.
         OpenPrinterPreferencesCommand = new RelayCommand(_ => OpenPrinterPreferences(), _ => !string.IsNullOrWhiteSpace(Printer.PrinterName));
+        _printer.PropertyChanged += (_, _) => ((RelayCommand)OpenPrinterPreferencesCommand).RaiseCanExecuteChanged();
         NewCommand         = new RelayCommand(_ => NewLabel());
         SaveCommand        = new RelayCommand(async _ => await SavePresetAsync());
         OpenCommand        = new RelayCommand(async _ => await OpenPresetAsync());
@@ -110,6 +111,7 @@ public class MainViewModel : System.ComponentModel.INotifyPropertyChanged
     {
         // The guard keeps at least one line even if the command is run while disabled.
         if (Label.Lines.Count > 1) Label.Lines.RemoveAt(Label.Lines.Count - 1);
+        OnPropertyChanged(nameof(SelectedLine));
         ((RelayCommand)AddLineCommand).RaiseCanExecuteChanged();
         ((RelayCommand)RemoveLineCommand).RaiseCanExecuteChanged();
     }
@@ -146,7 +148,7 @@ public class MainViewModel : System.ComponentModel.INotifyPropertyChanged
                 FileName  = "rundll32.exe",
                 Arguments = "printui.dll,PrintUIEntry /p /n \"" + Printer.PrinterName + "\"",
                 UseShellExecute = false,
-            });
+            })?.Dispose();
         }
         catch (Exception ex)
         {
@@ -168,7 +170,8 @@ public class MainViewModel : System.ComponentModel.INotifyPropertyChanged
     {
         var path = await _dialogSvc.SaveFileAsync("Save Preset", ".cinta",
             ("CintaStudio Preset", "*.cinta"));
-        if (path is not null) _presetSvc.Save(Label, path);
+        try   { if (path is not null) _presetSvc.Save(Label, path); }
+        catch (Exception ex) { await _dialogSvc.ShowErrorAsync("Could not save preset:\n" + ex.Message, "CintaStudio"); }
     }
 
     private async Task OpenPresetAsync()

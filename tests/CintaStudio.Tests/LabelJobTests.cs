@@ -19,7 +19,13 @@ public class LabelJobTests : AppTest
         Assert.True(vm.RemoveLineCommand.CanExecute(null));
         Assert.Equal(1, raised);
 
+        // Removing the selected line lets the editor let go of it.
+        vm.SelectedLineIndex = 1;
+        var changed = new List<string?>();
+        vm.PropertyChanged += (_, e) => changed.Add(e.PropertyName);
         vm.RemoveLineCommand.Execute(null);
+        Assert.Contains(nameof(vm.SelectedLine), changed);
+        Assert.Null(vm.SelectedLine);
         vm.RemoveLineCommand.Execute(null);
         Assert.Single(vm.Label.Lines);
         Assert.True(vm.AddLineCommand.CanExecute(null));
@@ -71,6 +77,7 @@ public class LabelJobTests : AppTest
 
         vm.OpenCommand.Execute(null);
         Assert.Empty(Dialogs.Errors);
+        Assert.Equal(2, raised);
         var l = vm.Label;
         Assert.Equal(new[] { "Line 1", "Line 2" }, l.Lines.Select(x => x.Text));
         var back = l.Lines[1];
@@ -94,6 +101,17 @@ public class LabelJobTests : AppTest
 
         Assert.StartsWith("CintaStudio: Could not load preset", Assert.Single(Dialogs.Errors));
         Assert.Same(label, vm.Label);
+    }
+
+    [Fact]
+    public void Preset_SaveWhereWritingFails_ShowsAMessage()
+    {
+        var vm = NewViewModel();
+        Dialogs.NextPath = Temp;
+
+        vm.SaveCommand.Execute(null);
+
+        Assert.StartsWith("CintaStudio: Could not save preset", Assert.Single(Dialogs.Errors));
     }
 
     [Fact]

@@ -52,7 +52,10 @@ public class PrintTests : AppTest
     public void PrinterPreferences_NeedAPrinter_AndReportAFailedStart()
     {
         var vm = NewViewModel();
+        int raised = 0;
+        vm.OpenPrinterPreferencesCommand.CanExecuteChanged += (_, _) => raised++;
         vm.Printer.PrinterName = " ";
+        Assert.Equal(1, raised);
         Assert.False(vm.OpenPrinterPreferencesCommand.CanExecute(null));
 
         // A name with a quote would break out of rundll32's argument, so nothing is started.
