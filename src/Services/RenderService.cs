@@ -182,7 +182,7 @@ namespace CintaStudio.Services
 
         private static Font? TryCreateFont(string family, float sizePx, FontStyle style)
         {
-            (sizePx) = Math.Max(sizePx, 1f);
+            sizePx = Math.Max(sizePx, 1f);
             // Sizes below 1 px are raised to 1 px, because a Font needs a positive size. An
             // unknown family falls back to Arial, and null is returned only when Arial fails too.
             try   { return new Font(family, sizePx, style, GraphicsUnit.Pixel); }
